@@ -2,6 +2,7 @@ namespace Minions.Classes
 {
     using Nsb.Classes;
     using System;
+    using System.Collections;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
     using System.Serialization;

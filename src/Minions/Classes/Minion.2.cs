@@ -3,6 +3,7 @@ namespace Minions.Classes
     using jQueryApi;
     using Nsb.Classes;
     using System;
+    using System.Collections;
     using System.Collections.Generic;
     using System.Html;
     using System.Runtime.CompilerServices;
@@ -105,7 +106,7 @@ namespace Minions.Classes
     }
 
     [Serializable]
-    public abstract class MinionShowConfig
+    public sealed class MinionShowConfig
     {
         public bool css;
         public bool doubleclick;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -8,10 +9,9 @@ using System.Runtime.CompilerServices;
 using Nsb.Classes;
 
 using jQueryApi;
-using jQueryApi.UI.Widgets;
-using jQueryApi.UI;
 using Minions.ImageRotate;
 using Awaiter;
+using Serialization = System.Serialization;
 
 namespace Minions.Classes
 {

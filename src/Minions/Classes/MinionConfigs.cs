@@ -1,10 +1,9 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Html;
 
 using jQueryApi;
-using jQueryApi.UI.Widgets;
-using jQueryApi.UI;
 
 using Nsb.Classes;
 using Awaiter;

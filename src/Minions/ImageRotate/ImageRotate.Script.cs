@@ -1,6 +1,7 @@
 namespace Minions.ImageRotate
 {
     using jQueryApi;
+    using System.Collections;
     using System.Html;
     using System.Runtime.CompilerServices;
 

@@ -1,0 +1,9 @@
+using System;
+
+namespace Nsb.Classes
+{
+    public class Evo
+    {
+        public object Value;
+    }
+}
