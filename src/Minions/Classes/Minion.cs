@@ -146,7 +146,7 @@ namespace Minions.Classes
             var css = new Dictionary();
             foreach (KeyValuePair<string,string> kvp in orgCss) {
 				if (((RegularExpression)Script.Literal("/(padding|margin|border-width|border-radius)/")).Test(kvp.Key)) {
-					css[kvp.Key] = (int)Math.Round(Px(kvp.Value)*ratio*100)/100 + "px";
+					css[kvp.Key] = (int)Math.Round(Px(kvp.Value)*ratio*100)/100d + "px";
 				}
 				else
 					css[kvp.Key] = kvp.Value;
@@ -162,9 +162,9 @@ namespace Minions.Classes
 		}
 
         public Minion ReScale(double ratio) {
-            Fx = (int)Math.Round(Fx*ratio*100)/100;
+            Fx = (int)Math.Round(Fx*ratio*100)/100d;
             foreach (KeyValuePair<string,Minion> ps in Children) {
-                ps.Value.Fx = (int)Math.Round(ps.Value.Fx*ratio*100)/100;
+                ps.Value.Fx = (int)Math.Round(ps.Value.Fx*ratio*100)/100d;
             }
             return this;
         }
@@ -187,10 +187,10 @@ namespace Minions.Classes
             return this;
         }
         public void ReRatio(double ratioW, double ratioH) {
-            Data.dim.width  = (int)Math.Round(Data.dim.width*ratioW*100)/100;
-            Data.dim.height = (int)Math.Round(Data.dim.height*ratioH*100)/100;
-            Data.pos.Top    = (int)Math.Round(Data.pos.Top*ratioH*100)/100;
-            Data.pos.Left   = (int)Math.Round(Data.pos.Left*ratioW*100)/100;
+            Data.dim.width  = (int)Math.Round(Data.dim.width*ratioW*100)/100d;
+            Data.dim.height = (int)Math.Round(Data.dim.height*ratioH*100)/100d;
+            Data.pos.Top    = (int)Math.Round(Data.pos.Top*ratioH*100)/100d;
+            Data.pos.Left   = (int)Math.Round(Data.pos.Left*ratioW*100)/100d;
         }
         
 
