@@ -109,14 +109,12 @@ public class PaintTests
     public void CanvasDataAndRemoval()
     {
         Assert.NotNull(new MiCanvas(null).CanvasData);
-        var data = new MiCanvasData { minion = new MinionData() };
+        var data = new MiCanvasData { minion = Page.Tree().LiveData };
         var canvas = new MiCanvas(new MiCanvasData());
         Assert.Same(canvas, canvas.SetData(data));
-        var m = new Minion().SetData(new MinionData());
-        Type.SetField(data.minion, m.Id, true);
-        Assert.Contains($"\"{m.Id}\":true", Json.Stringify(data.minion));
-        canvas.RemFromCanvas(new Evo { Value = m });
-        Assert.DoesNotContain(m.Id, Json.Stringify(data.minion));
+        Assert.NotNull(data.minion.minions["c"]);
+        canvas.RemFromCanvas(new Evo { Value = Minion.GetMinionById("c") });
+        Assert.Null(data.minion.minions["c"]);
     }
 
     [Fact]

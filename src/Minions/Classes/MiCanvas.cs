@@ -41,8 +41,8 @@ namespace Minions.Classes
         {
             // The event value is cast to Minion without a check; its Id names the field to remove.
             Minion minion = (Minion) evo.Value;
-            // Deletes the entry keyed by the element's id from the canvas data's minion object.
-            Type.DeleteField(this._canvasData.minion, minion.Id);
+            // Deletes the entry keyed by the element's id from the children of the canvas data's minion.
+            Type.DeleteField(this._canvasData.minion.minions, minion.Id);
         }
 
         public MiCanvas SetData(MiCanvasData data)
