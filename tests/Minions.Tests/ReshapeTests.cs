@@ -101,6 +101,14 @@ public class ReshapeTests
         Assert.Same(repainted.Element[0].Dom, host[0].Dom.FirstElementChild);
         Assert.Equal("c", repainted.Element.Find(".Gig")[0].Dom.Id);
         Assert.Equal("40px", Page.Css(Minion.GetMinionById("c"), "left"));
+
+        // a child's clone and repaint stay under the same top and parent (compared by reference:
+        // printing a minion reads its PartitionKey)
+        var child = Minion.GetMinionById("c");
+        Assert.True(child.Clone().TopMinion == repainted);
+        child.RePaint(null);
+        var c = Minion.GetMinionById("c");
+        Assert.True(c.Parent == repainted && repainted.Children["c"] == c);
     }
 
     [Fact]

@@ -517,6 +517,7 @@ namespace Minions.Classes
     #region Do
     public virtual void RePaint(Evo evo) {
         var c = Clone();
+        c.Parent = Parent;
         var f = jQuery.FromHtml("<div/>").InsertAfter(Element);
         Destroy();
         c.AddTo(c.Parent).Paint();
@@ -567,7 +568,7 @@ namespace Minions.Classes
     public Minion Clone() {
         Minion ng = NewMinion(TopMinion);
         ng.SetData((MinionData)Serialization.Json.Parse(Serialization.Json.Stringify(LiveData))).SetHost(HostElement).SetDb(_partitionKey, _rowKey).
-            SetTop(TopMinion == this ? ng : TopMinion).BecomeCanvas(TheCanvas);
+            BecomeCanvas(TheCanvas).SetTop(TopMinion == this ? ng : TopMinion);
 		ng._theCanvas = TheCanvas;
         return ng;
     }
