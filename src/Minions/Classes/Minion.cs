@@ -353,7 +353,7 @@ namespace Minions.Classes
     public const string DotMinionClassName = "."+MinionClassName;
     public const string MinionContentClassName = "GigC";
     public const string DotMinionContentClassName = "."+MinionContentClassName;
-    static readonly RegularExpression ExtractGigClassRx = new RegularExpression(@"<gigclass:\s*(.*)\s*/>", "g");
+    static readonly RegularExpression ExtractGigClassRx = new RegularExpression(@"<gigclass:\s*([\w.]+)\s*/>", "g");
 
 	#endregion
 	
