@@ -1,7 +1,6 @@
 using System;
 using System.Html;
 using System.Runtime.CompilerServices;
-using System.Serialization;
 using jQueryApi;
 using Minions.Classes;
 using Nsb;
