@@ -48,7 +48,7 @@ namespace Minions.Classes
         public MiCanvas SetData(MiCanvasData data)
         {
             // Only debug builds check this; elsewhere a null is stored as is.
-            global::System.Diagnostics.Debug.Assert(!object.ReferenceEquals(data, null), "canvas data not null");
+            Debug.Assert(data != null, "canvas data not null");
             this._canvasData = data;
             // Returns this so calls can be chained.
             return this;
